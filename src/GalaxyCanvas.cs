@@ -81,20 +81,20 @@ namespace GalaxyForge
 
         /// <summary>
         /// The first entity in the template's list whose drawn area holds the pixel point. A lane
-        /// is hit a few pixels either side of its line, but not where its ends are drawn over it.
+        /// is hit a few pixels either side of its line, where no other entity is drawn over it.
         /// </summary>
         public GalaxyEntity GetEntityAt(Point pixelPoint)
         {
+            GalaxyEntity hitConnection = null;
             foreach (GalaxyEntity entity in galaxyTemplate.Entities)
             {
                 GalaxyConnection connection = entity as GalaxyConnection;
                 if (connection != null)
                 {
-                    if (GetDistanceToLine(pixelPoint, ToPixelPoint(connection.EndPointA.Position), ToPixelPoint(connection.EndPointB.Position)) <= 4
-                        && !connection.EndPointA.GetSelectablePixelRectangle(ToPixelPoint).Contains(pixelPoint)
-                        && !connection.EndPointB.GetSelectablePixelRectangle(ToPixelPoint).Contains(pixelPoint))
+                    if (hitConnection == null
+                        && GetDistanceToLine(pixelPoint, ToPixelPoint(connection.EndPointA.Position), ToPixelPoint(connection.EndPointB.Position)) <= 4)
                     {
-                        return entity;
+                        hitConnection = connection;
                     }
                 }
                 else if (entity is GalaxyPlacedEntity || entity is GalaxyPlacedAsteroid)
@@ -109,7 +109,7 @@ namespace GalaxyForge
                     return entity;
                 }
             }
-            return null;
+            return hitConnection;
         }
 
         public void DeleteSelectedEntity()

@@ -29,8 +29,10 @@ namespace GalaxyForge
             sp.IsMadVasariPlayer = player.IsMadVasariPlayer;
             sp.IsMilitiaPlayer = player.IsMilitiaPlayer;
             sp.IsMinorFactionPlayer = player.IsMinorFactionPlayer;
-            // IsOccupationPlayer is assigned twice in this method.
-            sp.IsOccupationPlayer = player.IsOccupationPlayer;
+            sp.PictureGroupName = player.PictureGroupName;
+            sp.PictureGroupIndex = player.PictureGroupIndex;
+            sp.ThemeGroupName = player.ThemeGroupName;
+            sp.ThemeGroupIndex = player.ThemeGroupIndex;
             return sp;
         }
 

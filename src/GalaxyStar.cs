@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Drawing;
 using System.Drawing.Design;
 
@@ -120,7 +121,7 @@ namespace GalaxyForge
 		}
 		/// <summary>
 		/// Takes the planet off the list, then removes from the template every connection that has
-		/// it as an endpoint.
+		/// it as an endpoint, its interstar lanes included.
 		/// </summary>
 		public void RemovePlanet(GalaxyPlanet planet)
 		{
@@ -301,12 +302,20 @@ namespace GalaxyForge
 				this.GalaxyTemplate.RemoveEntity(connection);
 			}
 
+			// What is left with the star as an end are its interstar lanes.
+			GalaxyConnection interstarConnection = GetFirstConnectionWithEndPoint(this);
+			while (interstarConnection != null)
+			{
+				this.GalaxyTemplate.RemoveEntity(interstarConnection);
+				interstarConnection = GetFirstConnectionWithEndPoint(this);
+			}
+
 		}
 
 		private GalaxyConnection GetFirstConnectionWithEndPoint(GalaxyPosEntity endPoint)
 		{
 			GalaxyConnection connection = null;
-			foreach (GalaxyConnection c in this.connections)
+			foreach (GalaxyConnection c in this.connections.Concat(this.GalaxyTemplate.InterstarConnections))
 			{
 				if (c.HasEndPoint(endPoint))
 				{

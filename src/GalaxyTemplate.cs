@@ -112,7 +112,6 @@ namespace GalaxyForge
         public void Reset(bool addStartingStar)
         {
             lastUsedFileName = "";
-            lastQuickSaveNum = 0;
             isBrowsable = true;
             randomizeStartingSpots = true;
             browsePictureName = "";
@@ -1007,10 +1006,11 @@ namespace GalaxyForge
             if (selectedEntity != null && selectedEntity.Star == star)
             {
                 GalaxyPosEntity endPoint = (GalaxyPosEntity)selectedEntity;
+                AddConnection(endPoint, planet);
             }
             else
             {
-                star.GetClosestPosEntity(planet);
+                AddConnection(star.GetClosestPosEntity(planet), planet);
             }
 
             SelectedEntity = planet;
@@ -1130,8 +1130,8 @@ namespace GalaxyForge
 
         /// <summary>
         /// Mirrors the map horizontally across the galaxy width. Stars are flipped first, then each
-        /// child is reflected around its already flipped star, so children keep their distance from
-        /// their star but swap sides. For example, with width 300, a star at X 100 moves to 200,
+        /// planet is reflected around its already flipped star, so planets keep their distance from
+        /// their star but swap sides; placed entities and asteroids are drawn from their body. For example, with width 300, a star at X 100 moves to 200,
         /// and a planet 20 units left of it ends up 20 units right of it.
         /// </summary>
         public void FlipMap()
@@ -1143,7 +1143,7 @@ namespace GalaxyForge
 
             foreach (GalaxyPosEntity posEntity in posEntities)
             {
-                if (posEntity.GetType() != typeof(GalaxyStar))
+                if (posEntity.GetType() == typeof(GalaxyPlanet))
                 {
                     int deltaX = posEntity.Star.Position.X - posEntity.Position.X;
 
@@ -1552,7 +1552,10 @@ namespace GalaxyForge
 
             ignoreGalaxyChanges = true;
             ignoreEntityChanges = true;
+            // Reset empties the file name, which the next quick save and quick load build on.
+            string usedFileName = LastUsedFileName;
             Reset(false);
+            lastUsedFileName = usedFileName;
             CopyPropertiesFromScenario(scenario);
             CopyPlayersFromScenario(scenario);
             // Stars are copied before triggers here, which is the opposite of the order Load uses.

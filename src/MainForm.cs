@@ -53,7 +53,7 @@ namespace GalaxyForge
 
             propertyGrid = new PropertyGrid();
             propertyGrid.Dock = DockStyle.Fill;
-            propertyGrid.SelectedObject = galaxyTemplate;
+            propertyGrid.SelectedObject = (object)galaxyTemplate.SelectedEntity ?? galaxyTemplate;
             propertyGrid.PropertyValueChanged += delegate { galaxyCanvas.RefreshGalaxy(); };
 
             galaxyTemplate.onTemplateChanged += entityComboBox.OnGalaxyTemplateChanged;
