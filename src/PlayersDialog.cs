@@ -35,7 +35,7 @@ namespace GalaxyForge
             playerPropertyGrid.Dock = DockStyle.Fill;
 
             Controls.AddRange(new Control[] { playerPropertyGrid, playerListBox,
-                CreateButtonPanel(new Button[] { CreateButton("Add", OnAddClicked), CreateButton("Remove", OnRemoveClicked) }) });
+                CreateButtonPanel(this, new Button[] { CreateButton("Add", OnAddClicked), CreateButton("Remove", OnRemoveClicked) }) });
 
             galaxyTemplate.onPlayerChanged += OnPlayerChanged;
             FormClosed += delegate { galaxyTemplate.onPlayerChanged -= OnPlayerChanged; };
@@ -50,12 +50,20 @@ namespace GalaxyForge
             return button;
         }
 
-        internal static FlowLayoutPanel CreateButtonPanel(Button[] buttons)
+        /// <summary>
+        /// The dialog's buttons, then a Close button that Escape presses too.
+        /// </summary>
+        internal static FlowLayoutPanel CreateButtonPanel(Form dialog, Button[] buttons)
         {
             FlowLayoutPanel buttonPanel = new FlowLayoutPanel();
             buttonPanel.Dock = DockStyle.Bottom;
             buttonPanel.Height = 34;
             buttonPanel.Controls.AddRange(buttons);
+            Button closeButton = new Button();
+            closeButton.Text = "Close";
+            closeButton.DialogResult = DialogResult.Cancel;
+            buttonPanel.Controls.Add(closeButton);
+            dialog.CancelButton = closeButton;
             return buttonPanel;
         }
 

@@ -39,7 +39,7 @@ namespace GalaxyForge
             messageLabel.ForeColor = Color.DarkRed;
 
             Controls.AddRange(new Control[] { templateListBox, nameTextBox, messageLabel,
-                PlayersDialog.CreateButtonPanel(new Button[] { PlayersDialog.CreateButton("Add", OnAddClicked),
+                PlayersDialog.CreateButtonPanel(this, new Button[] { PlayersDialog.CreateButton("Add", OnAddClicked),
                     PlayersDialog.CreateButton("Rename", OnRenameClicked), PlayersDialog.CreateButton("Remove", OnRemoveClicked) }) });
             RebuildTemplateList(null);
         }

@@ -23,7 +23,7 @@ namespace GalaxyForge
         {
             galaxyTemplate = _galaxyTemplate;
             Text = "Triggers";
-            ClientSize = new Size(1000, 460);
+            ClientSize = new Size(1080, 460);
             StartPosition = FormStartPosition.CenterParent;
 
             triggerListBox = new ListBox();
@@ -41,7 +41,7 @@ namespace GalaxyForge
             triggerPanel.AutoScroll = true;
 
             Controls.AddRange(new Control[] { triggerPanel, triggerListBox,
-                PlayersDialog.CreateButtonPanel(new Button[] { PlayersDialog.CreateButton("Add", OnAddClicked), PlayersDialog.CreateButton("Remove", OnRemoveClicked) }) });
+                PlayersDialog.CreateButtonPanel(this, new Button[] { PlayersDialog.CreateButton("Add", OnAddClicked), PlayersDialog.CreateButton("Remove", OnRemoveClicked) }) });
             RebuildTriggerList(null);
         }
 
