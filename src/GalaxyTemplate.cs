@@ -1131,7 +1131,7 @@ namespace GalaxyForge
         /// <summary>
         /// Mirrors the map horizontally across the galaxy width. Stars are flipped first, then each
         /// planet is reflected around its already flipped star, so planets keep their distance from
-        /// their star but swap sides; placed entities and asteroids are drawn from their body. For example, with width 300, a star at X 100 moves to 200,
+        /// their star but swap sides. For example, with width 300, a star at X 100 moves to 200,
         /// and a planet 20 units left of it ends up 20 units right of it.
         /// </summary>
         public void FlipMap()
