@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -21,10 +22,7 @@ namespace GalaxyForge
             ClientSize = new Size(600, 420);
             StartPosition = FormStartPosition.CenterParent;
 
-            playerListBox = new ListBox();
-            playerListBox.Dock = DockStyle.Left;
-            playerListBox.Width = 180;
-            playerListBox.IntegralHeight = false;
+            playerListBox = CreateListBox(DockStyle.Left);
             playerListBox.SelectedIndexChanged += delegate
             {
                 if (!rebuildingList)
@@ -40,6 +38,28 @@ namespace GalaxyForge
             galaxyTemplate.onPlayerChanged += OnPlayerChanged;
             FormClosed += delegate { galaxyTemplate.onPlayerChanged -= OnPlayerChanged; };
             RebuildPlayerList(null);
+        }
+
+        internal static ListBox CreateListBox(DockStyle dock)
+        {
+            ListBox listBox = new ListBox();
+            listBox.Dock = dock;
+            listBox.Width = 180;
+            listBox.IntegralHeight = false;
+            return listBox;
+        }
+
+        /// <summary>
+        /// Lists the items anew and selects the one given, or none.
+        /// </summary>
+        internal static void FillListBox(ListBox listBox, IEnumerable items, object selectedItem)
+        {
+            listBox.Items.Clear();
+            foreach (object item in items)
+            {
+                listBox.Items.Add(item);
+            }
+            listBox.SelectedItem = selectedItem;
         }
 
         internal static Button CreateButton(string text, EventHandler onClick)
@@ -108,12 +128,7 @@ namespace GalaxyForge
         void RebuildPlayerList(GalaxyPlayer selectedPlayer)
         {
             rebuildingList = true;
-            playerListBox.Items.Clear();
-            foreach (GalaxyPlayer player in galaxyTemplate.Players)
-            {
-                playerListBox.Items.Add(player);
-            }
-            playerListBox.SelectedItem = selectedPlayer;
+            FillListBox(playerListBox, galaxyTemplate.Players, selectedPlayer);
             rebuildingList = false;
             if (playerPropertyGrid.SelectedObject != selectedPlayer)
             {

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Ironclad.Galaxy;
 
 namespace GalaxyForge
 {
@@ -22,9 +21,7 @@ namespace GalaxyForge
             ClientSize = new Size(420, 360);
             StartPosition = FormStartPosition.CenterParent;
 
-            templateListBox = new ListBox();
-            templateListBox.Dock = DockStyle.Fill;
-            templateListBox.IntegralHeight = false;
+            templateListBox = PlayersDialog.CreateListBox(DockStyle.Fill);
             templateListBox.SelectedIndexChanged += delegate
             {
                 if (templateListBox.SelectedItem != null)
@@ -102,12 +99,7 @@ namespace GalaxyForge
 
         void RebuildTemplateList(string selectedName)
         {
-            templateListBox.Items.Clear();
-            foreach (GalaxyScenarioPlanetItemsTemplate template in galaxyTemplate.Templates)
-            {
-                templateListBox.Items.Add(template.Name);
-            }
-            templateListBox.SelectedItem = selectedName;
+            PlayersDialog.FillListBox(templateListBox, galaxyTemplate.Templates.ConvertAll(template => template.Name), selectedName);
         }
     }
 }

@@ -26,10 +26,7 @@ namespace GalaxyForge
             ClientSize = new Size(1080, 460);
             StartPosition = FormStartPosition.CenterParent;
 
-            triggerListBox = new ListBox();
-            triggerListBox.Dock = DockStyle.Left;
-            triggerListBox.Width = 180;
-            triggerListBox.IntegralHeight = false;
+            triggerListBox = PlayersDialog.CreateListBox(DockStyle.Left);
             triggerListBox.SelectedIndexChanged += delegate
             {
                 if (!rebuildingList)
@@ -64,12 +61,7 @@ namespace GalaxyForge
         void RebuildTriggerList(GalaxyTrigger selectedTrigger)
         {
             rebuildingList = true;
-            triggerListBox.Items.Clear();
-            foreach (GalaxyTrigger trigger in galaxyTemplate.Triggers)
-            {
-                triggerListBox.Items.Add(trigger);
-            }
-            triggerListBox.SelectedItem = selectedTrigger;
+            PlayersDialog.FillListBox(triggerListBox, galaxyTemplate.Triggers, selectedTrigger);
             rebuildingList = false;
             if (selectedTrigger != shownTrigger)
             {
