@@ -214,7 +214,7 @@ namespace GalaxyForge
 
 			bool hasEquivalentConnection = false;
 
-			foreach (GalaxyConnection c in this.connections)
+			foreach (GalaxyConnection c in this.connections.Concat(this.GalaxyTemplate.InterstarConnections))
 			{
 				if (c.HasEndPoint(endPointA) && c.HasEndPoint(endPointB))
 				{

@@ -98,6 +98,18 @@ namespace GalaxyForge.Tests
                 Assert.Equal(3, star.Connections.Count);
                 Assert.True(star.HasEquivalentConnection(star, star.Planets[1]));
 
+                template.AddStar("BlueStar", new Point(400, 150));
+                Mouse.Click(form.galaxyCanvas, 140, 300);
+                Mouse.Click(form.galaxyCanvas, 800, 300);
+                Assert.Equal("Lane added.", messages.Last());
+                Mouse.Click(form.galaxyCanvas, 140, 300);
+                Mouse.Click(form.galaxyCanvas, 800, 300);
+                Assert.Equal("No lane: that lane exists already.", messages.Last());
+                Mouse.Click(form.galaxyCanvas, 800, 300);
+                Mouse.Click(form.galaxyCanvas, 140, 300);
+                Assert.Equal("No lane: that lane exists already.", messages.Last());
+                Assert.Single(template.InterstarConnections);
+
                 template.createType = CreationType.None;
                 template.SelectedEntity = template.Entities.OfType<GalaxyPlacedEntity>().Single();
                 Assert.Equal(GalaxyTemplate.CanAddConnection.NotValidEntity, template.GetCanAddConnection((GalaxyPosEntity)template.SelectedEntity, star));
