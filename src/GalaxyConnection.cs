@@ -214,6 +214,7 @@ namespace GalaxyForge
             {
                 Pen penWhite = new Pen(Color.White, 3);
                 pe.Graphics.DrawLine(penWhite, p1, p2);
+                penWhite.Dispose();
             }
             else
             {
@@ -221,11 +222,13 @@ namespace GalaxyForge
                 {
                     Pen penGray = new Pen(ColorTranslator.FromWin32(0x404040), 2);
                     pe.Graphics.DrawLine(penGray, p1, p2);
+                    penGray.Dispose();
                 }
                 else
                 {
                     Pen penBlue = new Pen(Color.Blue, 2);
                     pe.Graphics.DrawLine(penBlue, p1, p2);
+                    penBlue.Dispose();
                 }
             }
         }

@@ -163,12 +163,7 @@ namespace GalaxyForge
         }
 
         #region Refinery Copied
-        /// <summary>
-        /// The editor attribute points at the asteroid name picker even though this property is
-        /// numeric.
-        /// </summary>
         [Category("4 - Properties"), Description("This controls the max number of refinerys can support.")]
-        [Editor(typeof(AsteroidNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public int MaxRefineryCount
         {
             get { return maxRefineryCount; }
@@ -176,7 +171,6 @@ namespace GalaxyForge
         }
 
         [Category("4 - Properties"), Description("This controls the rate at which the resource is gathered.")]
-        [Editor(typeof(AsteroidNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public float ExtractionRate
         {
             get { return extractionRate; }
@@ -184,7 +178,6 @@ namespace GalaxyForge
         }
 
         [Category("4 - Properties"), Description("This controls the extraction rate added per refinery.")]
-        [Editor(typeof(AsteroidNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public float RefineryRate
         {
             get { return refineryRate; }

@@ -448,6 +448,7 @@ namespace GalaxyForge
 			pe.Graphics.DrawEllipse(pen,
 				center.X - pixelRadiusOfHalfGlobalScenario, center.Y - pixelRadiusOfHalfGlobalScenario,
 				pixelRadiusOfHalfGlobalScenario * 2.0f, pixelRadiusOfHalfGlobalScenario * 2.0f);
+			pen.Dispose();
 
 		}
 

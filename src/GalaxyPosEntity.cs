@@ -127,6 +127,7 @@ namespace GalaxyForge
 				newRect = new Rectangle(rect.X - b.Width/2 + rect.Width/2, rect.Y - b.Height/2 + rect.Height/2,
 					b.Width, b.Height);
 				pe.Graphics.DrawImage(b, newRect);
+				b.Dispose();
 			} 
 			else if (File.Exists(defaultFileName))
 			{
@@ -134,6 +135,7 @@ namespace GalaxyForge
 				newRect = new Rectangle(rect.X - b.Width/2 + rect.Width/2, rect.Y - b.Height/2 + rect.Height/2,
 					b.Width, b.Height);
 				pe.Graphics.DrawImage(b, newRect);
+				b.Dispose();
 			}
 			else
 			{
@@ -150,12 +152,14 @@ namespace GalaxyForge
 			{
 				Pen pen = new Pen(Color.White, 3);
 				pe.Graphics.DrawEllipse(pen, newRect);
+				pen.Dispose();
 			}
 			if (caption != "")
 			{
 				Font f = new Font("Arial", 10);
 				// The caption is placed just above the top-left of the drawn image.
 				pe.Graphics.DrawString(caption, f, Brushes.White, newRect.Left, newRect.Top - f.Height - 4);
+				f.Dispose();
 			}
 		}
 
@@ -174,6 +178,7 @@ namespace GalaxyForge
 				newRect = new RectangleF(rect.X - b.Width/2 + rect.Width/2, rect.Y - b.Height/2 + rect.Height/2,b.Width, 
 					b.Height);
 				pe.Graphics.DrawImage(b, newRect);
+				b.Dispose();
 			} 
 			else if (File.Exists(defaultFileName))
 			{
@@ -181,6 +186,7 @@ namespace GalaxyForge
 				newRect = new RectangleF(rect.X - b.Width/2 + rect.Width/2, rect.Y - b.Height/2 + rect.Height/2,
 					b.Width, b.Height);
 				pe.Graphics.DrawImage(b, newRect);
+				b.Dispose();
 			}
 			else
 			{
@@ -195,11 +201,13 @@ namespace GalaxyForge
 			{
 				Pen pen = new Pen(Color.White, 3);
 				pe.Graphics.DrawEllipse(pen, newRect);
+				pen.Dispose();
 			}
 			if (caption != "")
 			{
 				Font f = new Font("Arial", 10);
 				pe.Graphics.DrawString(caption, f, Brushes.White, newRect.Left, newRect.Top - f.Height - 4);
+				f.Dispose();
 			}
 		}
 

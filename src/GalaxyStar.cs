@@ -194,7 +194,7 @@ namespace GalaxyForge
 			{
 				if (p != posEntity)
 				{
-					float distance = GetDistance(posEntity, closestEntity);
+					float distance = closestEntity == posEntity ? float.MaxValue : GetDistance(posEntity, closestEntity);
 					if (GetDistance(posEntity, p) < distance)
 					{
 						closestEntity = p;
@@ -357,6 +357,7 @@ namespace GalaxyForge
 			pe.Graphics.DrawEllipse(pen, center.X - pixelRadius,              center.Y - pixelRadius,              pixelRadius * 2, pixelRadius * 2);
 			pe.Graphics.DrawEllipse(pen, center.X - asteroidFieldPixelRadius, center.Y - asteroidFieldPixelRadius, asteroidFieldPixelRadius * 2, asteroidFieldPixelRadius * 2);
 			pe.Graphics.DrawEllipse(pen, center.X - asteroidFieldInnerPixelRadius, center.Y - asteroidFieldInnerPixelRadius, asteroidFieldInnerPixelRadius * 2, asteroidFieldInnerPixelRadius * 2);
+			pen.Dispose();
 		}
 
 		#endregion Paint

@@ -1269,10 +1269,10 @@ namespace GalaxyForge
             GalaxyWidth = scenario.GalaxyWidth;
             GalaxyHeight = scenario.GalaxyHeight;
             IsFirstCapitalShipIsFlagship = scenario.IsFirstCapitalShipIsFlagship;
-            // The cast truncates, so a stored fraction that is not an exact percentage loses its
-            // remainder. For example, 0.157 loads as 15.
-            ArtifactDensity = (int)(scenario.PlanetArtifactDensity * 100);
-            PlanetBonusDensity = (int)(scenario.PlanetBonusDensity * 100);
+            // Rounded, not truncated, so a stored fraction that falls just below a whole percentage
+            // keeps it. For example, 0.53 loads as 53 and 0.157 as 16.
+            ArtifactDensity = (int)Math.Round(scenario.PlanetArtifactDensity * 100);
+            PlanetBonusDensity = (int)Math.Round(scenario.PlanetBonusDensity * 100);
             MetersPerGalaxyUnit = scenario.MetersPerGalaxyUnit;
             PixelsPerGalaxyUnit = scenario.PixelsPerGalaxyUnit;
             NextStarNameUniqueId = scenario.NextStarNameUniqueId;
@@ -1497,6 +1497,7 @@ namespace GalaxyForge
             GalaxyScenario scenario = new GalaxyScenario();
             FileArchive archive = new FileArchive(fileName, FileArchiveParams.OPEN_EXISTING | FileArchiveParams.READONLY);
             scenario.ReadContents(archive);
+            archive.Dispose();
 
             // A random scenario is expanded with the current seed, and the seed then advances, so
             // opening the same random file twice in a session gives two different galaxies.
@@ -1549,6 +1550,7 @@ namespace GalaxyForge
             // written as "quicksave_N.galaxy" while no file name was known are never found here.
             FileArchive archive = new FileArchive(LastUsedFileName.Insert(LastUsedFileName.Length - 7, "_quicksave_" + (lastQuickSaveNum - 1).ToString()), FileArchiveParams.OPEN_EXISTING | FileArchiveParams.READONLY);
             scenario.ReadContents(archive);
+            archive.Dispose();
 
             ignoreGalaxyChanges = true;
             ignoreEntityChanges = true;
