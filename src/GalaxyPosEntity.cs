@@ -105,7 +105,7 @@ namespace GalaxyForge
 		}
 
 		[Browsable(false)]
-        public List<GalaxyPlacedEntity> Entites
+        public List<GalaxyPlacedEntity> PlacedEntities
         {
             get { return placedItems;   }
         }

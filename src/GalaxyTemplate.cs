@@ -1315,7 +1315,7 @@ namespace GalaxyForge
                 {
                     GalaxyScenarioPlanet newPlanet = GalaxyPlanet.ToScenario(planet);
 
-                    foreach (GalaxyPlacedEntity entity in planet.Entites)
+                    foreach (GalaxyPlacedEntity entity in planet.PlacedEntities)
                     {
                         newPlanet.AddEntity(GalaxyPlacedEntity.ToScenario(entity));
                     }
@@ -1328,7 +1328,7 @@ namespace GalaxyForge
                     newStar.AddConnection(GalaxyConnection.ToScenario(connection));
                 }
 
-                foreach(GalaxyPlacedEntity entity in star.Entites)
+                foreach(GalaxyPlacedEntity entity in star.PlacedEntities)
                 {
                     newStar.AddEntity(GalaxyPlacedEntity.ToScenario(entity));
                 }

@@ -135,7 +135,7 @@ namespace GalaxyForge.Tests
                 form.nextEntityComboBox.SelectedItem = "Carrier";
                 Mouse.Click(form.galaxyCanvas, 460, 300);
                 Mouse.Click(form.galaxyCanvas, 10, 10);
-                Assert.Equal("Carrier", Assert.Single(homePlanet.Entites).Type);
+                Assert.Equal("Carrier", Assert.Single(homePlanet.PlacedEntities).Type);
 
                 form.creationTypeComboBox.SelectedItem = CreationType.Asteroid;
                 Mouse.Click(form.galaxyCanvas, 300, 300);

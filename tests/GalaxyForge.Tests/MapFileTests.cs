@@ -52,7 +52,7 @@ namespace GalaxyForge.Tests
                 GalaxyConnection interstarConnection = Assert.Single(loaded.InterstarConnections);
                 Assert.Same(loadedHome, interstarConnection.EndPointA);
                 Assert.Same(loaded.Stars[1], interstarConnection.EndPointB);
-                Assert.Equal("Cruiser", Assert.Single(loadedHome.Entites).Type);
+                Assert.Equal("Cruiser", Assert.Single(loadedHome.PlacedEntities).Type);
                 GalaxyPlacedAsteroid asteroid = Assert.Single(loaded.Entities.OfType<GalaxyPlacedAsteroid>());
                 Assert.Equal("CrystalAsteroid", asteroid.Type);
                 Assert.Equal(1.5f, asteroid.RefineryRate);
