@@ -436,18 +436,18 @@ namespace GalaxyForge
 			Pen pen = new Pen(ColorTranslator.FromWin32(0x404040), 2.0f);
 			// The two rings are 40000 and 30000 meters, scaled to pixels the same way as the
 			// star's rings.
-			float pixelRadiusOfGlobalScenario = 40000.0f * this.GalaxyTemplate.PixelsPerGalaxyUnit / this.GalaxyTemplate.MetersPerGalaxyUnit;
-			float pixelRadiusOfHalfGlobalScenario = 30000.0f * this.GalaxyTemplate.PixelsPerGalaxyUnit / this.GalaxyTemplate.MetersPerGalaxyUnit;
+			float outerRingPixelRadius = 40000.0f * this.GalaxyTemplate.PixelsPerGalaxyUnit / this.GalaxyTemplate.MetersPerGalaxyUnit;
+			float innerRingPixelRadius = 30000.0f * this.GalaxyTemplate.PixelsPerGalaxyUnit / this.GalaxyTemplate.MetersPerGalaxyUnit;
 
 			Point center = new Point(pixelRectangle.X + pixelRectangle.Width / 2, pixelRectangle.Y + pixelRectangle.Height / 2);
 
 			pe.Graphics.DrawEllipse(pen,
-				center.X - pixelRadiusOfGlobalScenario, center.Y - pixelRadiusOfGlobalScenario,
-				pixelRadiusOfGlobalScenario * 2.0f, pixelRadiusOfGlobalScenario * 2.0f);
+				center.X - outerRingPixelRadius, center.Y - outerRingPixelRadius,
+				outerRingPixelRadius * 2.0f, outerRingPixelRadius * 2.0f);
 
 			pe.Graphics.DrawEllipse(pen,
-				center.X - pixelRadiusOfHalfGlobalScenario, center.Y - pixelRadiusOfHalfGlobalScenario,
-				pixelRadiusOfHalfGlobalScenario * 2.0f, pixelRadiusOfHalfGlobalScenario * 2.0f);
+				center.X - innerRingPixelRadius, center.Y - innerRingPixelRadius,
+				innerRingPixelRadius * 2.0f, innerRingPixelRadius * 2.0f);
 			pen.Dispose();
 
 		}

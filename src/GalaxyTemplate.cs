@@ -994,10 +994,10 @@ namespace GalaxyForge
         /// </summary>
         public GalaxyPlanet AddPlanet(string type, Point pos, GalaxyStar star)
         {
-            String starName = String.Format("Planet{0}", nextPlanetNameUniqueId);
+            String planetName = String.Format("Planet{0}", nextPlanetNameUniqueId);
             nextPlanetNameUniqueId++;
             GalaxyPlanet planet = new GalaxyPlanet(this, star);
-            planet.DesignName = starName;
+            planet.DesignName = planetName;
             planet.Type = type;
             planet.Position = pos;
 
