@@ -79,13 +79,13 @@ namespace GalaxyForge
 		{
 			Items.Clear();
 
-			foreach (GalaxyEntity g_entity in galaxyTemplate.Entities)
+			foreach (GalaxyEntity entity in galaxyTemplate.Entities)
 			{
 				// The selection is restored during the rebuild because Items.Clear drops it. The
 				// flag keeps the rebuild from writing back to the template.
-				Items.Add(g_entity);
+				Items.Add(entity);
 
-				if (g_entity == galaxyTemplate.SelectedEntity)
+				if (entity == galaxyTemplate.SelectedEntity)
 				{
 					ignoreSelectedIndexChanges = true;
 					this.SelectedIndex = Items.Count - 1;
