@@ -26,8 +26,7 @@ namespace GalaxyForge
         /// </summary>
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
-            IWindowsFormsEditorService service;
-            service = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
+            IWindowsFormsEditorService service = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
 
             if (service != null)
             {
@@ -55,8 +54,7 @@ namespace GalaxyForge
         {
             get
             {
-                return new string[0]
-					;
+                return new string[0];
             }
         }
 

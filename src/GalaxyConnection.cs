@@ -127,10 +127,9 @@ namespace GalaxyForge
 
 				if (IsSelected)
 				{
-					PointF pointA = (PointF)endPointA.Position;
-					PointF pointB = (PointF)endPointB.Position;
-					double l = Math.Sqrt(Math.Pow(pointB.X - pointA.X, 2) + Math.Pow(pointB.Y - pointA.Y, 2));
-					length = (float)l;
+					PointF pointA = endPointA.Position;
+					PointF pointB = endPointB.Position;
+					length = (float)Math.Sqrt(Math.Pow(pointB.X - pointA.X, 2) + Math.Pow(pointB.Y - pointA.Y, 2));
 				}
 
 				return length;

@@ -223,7 +223,7 @@ namespace GalaxyForge
 		public virtual RectangleF GetSelectablePixelRectangleF(ConvertGalaxyEntityPosToPixelPointF convertToPixelPoint)
 		{
 			SizeF size = new SizeF(lastKnownSelectionSize, lastKnownSelectionSize);
-			PointF pt = (convertToPixelPoint((PointF)Position));
+			PointF pt = convertToPixelPoint(Position);
 			return new RectangleF(pt - new SizeF(size.Width/2, size.Width/2), size);
 		}
 

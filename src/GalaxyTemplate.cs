@@ -172,7 +172,7 @@ namespace GalaxyForge
                 // sit 80 units left and right.
                 GalaxyStar star = AddStar(GalaxyScenarioDef.StarNames[0], new Point((int)GalaxyWidth / 2, (int)GalaxyHeight / 2));
 
-                int planetSpacingFromStar = (int)((star.Radius * 0.8));
+                int planetSpacingFromStar = (int)(star.Radius * 0.8);
 
                 AddPlayer("NewPlayer0", "NewPlayer0");
                 GalaxyPlanet playerHomeOne = AddPlanet("TerranHome", new Point(star.Position.X - planetSpacingFromStar, star.Position.Y), star);
@@ -1138,7 +1138,7 @@ namespace GalaxyForge
         {
             foreach (GalaxyStar star in stars)
             {
-                star.Position = new Point((int)(-star.Position.X + (int)GalaxyWidth), star.Position.Y);
+                star.Position = new Point(-star.Position.X + (int)GalaxyWidth, star.Position.Y);
             }
 
             foreach (GalaxyPosEntity posEntity in posEntities)
@@ -1147,7 +1147,7 @@ namespace GalaxyForge
                 {
                     int deltaX = posEntity.Star.Position.X - posEntity.Position.X;
 
-                    posEntity.Position = new Point(posEntity.Star.Position.X + deltaX, posEntity.Position.Y); ;
+                    posEntity.Position = new Point(posEntity.Star.Position.X + deltaX, posEntity.Position.Y);
                 }
             }
         }
@@ -1383,7 +1383,7 @@ namespace GalaxyForge
             {
                 // Interstar connections are rebuilt only after every star exists. An index outside
                 // the stars list throws.
-                AddConnection(GalaxyConnection.FromScenarioInterstar(this, stars[(int)scenarioConnection.StarIndexA] as GalaxyStar, stars[(int)scenarioConnection.StarIndexB] as GalaxyStar, scenarioConnection));
+                AddConnection(GalaxyConnection.FromScenarioInterstar(this, stars[(int)scenarioConnection.StarIndexA], stars[(int)scenarioConnection.StarIndexB], scenarioConnection));
             }
         }
 
